@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class FireEvent : MonoBehaviour {
+	private void FireCombatEvent(string evt)
+	{
+	}
+}
