@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public static class AppPlatformUtility
+{
+    public static RuntimePlatform getBaseAppPlatform()
+    {
+        return Application.platform;
+    }
+}
