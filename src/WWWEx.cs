@@ -57,7 +57,7 @@ public class WWWEx
 
     public float progress
     {
-        get { return mWWW == null ? 0 : mWWW.progress; }
+        get { return mWWW.progress; }
     }
 
     public string error

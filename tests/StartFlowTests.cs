@@ -55,11 +55,12 @@ public class StartFlowTests
             Assert.NotNull(LoadDll.Assembly.GetType("GameRoot"));
             Assert.Equal("1.0.1", LocalConfig.Get<string>("version", string.Empty));
             Assert.Equal("1.0.1", GlobalConfig.version);
+            Assert.True(GlobalConfig.Get<bool>("whiter", false));
         }
     }
 
     [Fact]
-    public void Client_below_lowest_must_update_and_below_latest_may_skip()
+    public void Client_below_lowest_must_update_below_latest_may_skip_or_delay_both()
     {
         using (TestGame game = new TestGame())
         {
@@ -78,6 +79,17 @@ public class StartFlowTests
             Assert.Equal(InternalLang.Start_12, ui.mAlartTips.text);
             ui.mAlartCancel.gameObject.SendMessage("OnClick");
             Assert.True(Engine.RunUntil(() => LoadConfig.initSuccessed, 20));
+            Assert.Equal("1.0.0", GlobalConfig.version);
+        }
+        using (TestGame game = new TestGame())
+        {
+            game.Set("Resources/config.txt", "delay_update_client", "true");
+            game.Set("www/config.json", "lowest_client_version", "1.1.0");
+            game.Set("www/config.json", "latest_client_version", "1.1.0");
+            game.Serve();
+            game.RunStart();
+            Assert.True(LoadConfig.initSuccessed);
+            Assert.Contains("延迟更新客户端", game.log);
             Assert.Equal("1.0.0", GlobalConfig.version);
         }
     }
