@@ -30,7 +30,7 @@ public class iTween : MonoBehaviour
 
     public static void CallBackLater(GameObject target, Hashtable args)
     {
-        target.AddComponent<iTween>().mArgs = args;
+        ValueTo(target, args);
     }
 
     void Update()

@@ -123,9 +123,11 @@ namespace UnityEngine
             Engine.objects.Remove(prefab);
             foreach (string line in File.ReadAllLines(files[0]))
             {
+                if (line.Trim().Length == 0)
+                    continue;
                 foreach (System.Reflection.Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
                 {
-                    Type type = line.Trim().Length > 0 ? assembly.GetType(line.Trim()) : null;
+                    Type type = assembly.GetType(line.Trim());
                     if (type != null)
                     {
                         prefab.AddComponent(type);
