@@ -133,8 +133,6 @@ public class StartUI : MonoBehaviour
 
     private void OnHideIcon()
     {
-        companyIcon.gameObject.SetActive(false);
-        partnerIcon.gameObject.SetActive(false);
         load.SetActive(true);
         // Rebuilt here because load was just activated; FindObjectsOfType returns only active
         // objects, so the loading widgets would be missed if gathered earlier.
@@ -155,9 +153,16 @@ public class StartUI : MonoBehaviour
         // Both half-second tweens run together, so the logos fade out while the loading view fades
         // in.
         iTween.ValueTo(gameObject, iTween.Hash("from", 1.0f, "to", 0.0f, "easeType", iTween.EaseType.linear, "time", 0.5f, "onupdate", "OnUpdateIconAlpha"
-            , "onComplete", "OnUpdateIconAlpha", "onCompleteParams", 0.0f));
+            , "onComplete", "OnIconFadedOut", "onCompleteParams", 0.0f));
         iTween.ValueTo(gameObject, iTween.Hash("from", 0.0f, "to", 1.0f, "easeType", iTween.EaseType.linear, "time", 0.5f, "onupdate", "OnUpdateLoadAlpha"
             , "onComplete", "OnUpdateLoadAlpha", "onCompleteParams", 1.0f));
+    }
+
+    private void OnIconFadedOut(float value)
+    {
+        OnUpdateIconAlpha(value);
+        companyIcon.gameObject.SetActive(false);
+        partnerIcon.gameObject.SetActive(false);
     }
 
     private List<UIWidget> GetSource()

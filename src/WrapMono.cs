@@ -278,9 +278,8 @@ public class WrapMono : MonoBehaviour
                         continue;
 
                     FieldInfo fi;
-                    // The type match is exact. A stored object of a derived type is rejected for a
-                    // field declared as its base type, and only a warning is logged.
-                    if(wm.UpdateSptInfo.fields.TryGetValue(wm.ObjectMemNames[i], out fi) && wm.ObjectMems[i].GetType() == fi.FieldType)
+                    // A stored object of the field's type or of a type derived from it is accepted.
+                    if(wm.UpdateSptInfo.fields.TryGetValue(wm.ObjectMemNames[i], out fi) && fi.FieldType.IsInstanceOfType(wm.ObjectMems[i]))
                     {
                         fi.SetValue(wm.UpdateSptInstance, wm.ObjectMems[i]);
                     }
@@ -369,10 +368,10 @@ public class WrapMono : MonoBehaviour
                     FieldInfo fi;
                     if(wm.UpdateSptInfo.fields.TryGetValue(wm.EnumMemNames[i], out fi))
                     {
-                        // EnumTypes holds the type's ToString form, so the enum must be defined in
-                        // the hot-update library. Enum.Parse throws on a stored name that no
-                        // longer exists in the enum, which ends all remaining binding.
-                        Type enumType = LoadDll.Assembly.GetType(wm.EnumTypes[i]);
+                        // EnumTypes holds the type's ToString form; an enum from outside the
+                        // hot-update library is taken from the field. Enum.Parse throws on a stored
+                        // name that no longer exists in the enum, which ends all remaining binding.
+                        Type enumType = LoadDll.Assembly.GetType(wm.EnumTypes[i]) ?? (fi.FieldType.ToString() == wm.EnumTypes[i] ? fi.FieldType : null);
                         if(enumType != null)
                             fi.SetValue(wm.UpdateSptInstance, Enum.Parse(enumType, wm.EnumMems[i]));
                         else
@@ -663,7 +662,7 @@ public class WrapMono : MonoBehaviour
                     continue;
 
                 // Object类型是从Object继承的
-                if(fi.FieldType.IsSubclassOf(typeof(UnityEngine.Object)))
+                if(typeof(UnityEngine.Object).IsAssignableFrom(fi.FieldType))
                 {
                     if(wm.ObjectMemNames == null)
                     {

@@ -33,8 +33,8 @@ public class SceneScriptTests : IClassFixture<SceneScriptTests.HotUpdateCode>
         {
             GameObject go = new GameObject("Hero");
             WrapMono wm = Wrap(go, "ExampleScript");
-            wm.ObjectMemNames = new List<string> { "target" };
-            wm.ObjectMems = new List<Object> { go };
+            wm.ObjectMemNames = new List<string> { "target", "part", "asset" };
+            wm.ObjectMems = new List<Object> { go, go.transform, go };
             wm.StringMemNames = new List<string> { "title" };
             wm.StringMems = new List<string> { "hello" };
             wm.IntMemNames = new List<string> { "count" };
@@ -50,6 +50,8 @@ public class SceneScriptTests : IClassFixture<SceneScriptTests.HotUpdateCode>
 
             Assert.Contains("ExampleScript: target=Hero title=hello count=3 kind=Hero offset=(1, 2, 3) tags=a,b", game.log);
             Assert.Same(go, wm.UpdateSptInstance.gameObject);
+            Assert.Same(go.transform, wm.UpdateSptInstance.GetType().GetField("part").GetValue(wm.UpdateSptInstance));
+            Assert.Same(go, wm.UpdateSptInstance.GetType().GetField("asset").GetValue(wm.UpdateSptInstance));
             Assert.True(Engine.RunUntil(() => go.GetComponent<WrapMono>() == null, 1));
             Assert.DoesNotContain("Error", game.log);
         }
@@ -81,14 +83,14 @@ public class SceneScriptTests : IClassFixture<SceneScriptTests.HotUpdateCode>
             wm.UpdateSptInstance.GetType().GetField("title").SetValue(wm.UpdateSptInstance, "hello");
 
             Assert.Equal(string.Empty, WrapMono.UpdateScriptToWrapMono(wm));
-            Assert.Equal(new[] { "target" }, wm.ObjectMemNames);
+            Assert.Equal(new[] { "target", "part", "asset" }, wm.ObjectMemNames);
             Assert.Equal(new[] { "hello" }, wm.StringMems);
             Assert.Equal(new[] { "count" }, wm.IntMemNames);
             Assert.Equal(new[] { "None" }, wm.EnumMems);
             Assert.Equal(new[] { "ExampleKind" }, wm.EnumTypes);
             Assert.Equal(new[] { "offset" }, wm.Vec3MemNames);
             Assert.Equal(new[] { "tags" }, wm.StringListNames);
-            Assert.Equal(new[] { "target", "title", "count", "kind", "offset", "tags" }, WrapMono.getValidNames(wm.UpdateSptInstance));
+            Assert.Equal(new[] { "target", "part", "asset", "title", "count", "kind", "offset", "tags" }, WrapMono.getValidNames(wm.UpdateSptInstance));
         }
     }
 

@@ -10,13 +10,13 @@ public class StartUITests
         {
             StartUI ui = StartScene.Build();
             UISprite bar = ui.mainProgress.GetComponent<UISprite>();
-            Assert.True(Engine.RunUntil(() => !ui.companyIcon.gameObject.activeSelf, 3));
+            Assert.True(Engine.RunUntil(() => ui.load.activeSelf && bar.alpha == 0f, 3));
             Assert.Equal(1f, ui.companyIcon.alpha);
-            Assert.True(ui.load.activeSelf);
-            Assert.Equal(0f, bar.alpha);
+            Assert.True(ui.companyIcon.gameObject.activeSelf);
 
             Assert.True(Engine.RunUntil(() => bar.alpha == 1f, 2));
             Assert.Equal(0f, ui.companyIcon.alpha);
+            Assert.False(ui.companyIcon.gameObject.activeSelf);
         }
     }
 

@@ -23,6 +23,8 @@ public enum ExampleKind
 public class ExampleScript : UpdateScript
 {
     public GameObject target;
+    public Component part;
+    public Object asset;
     public string title;
     [SerializeField]
     private int count;
