@@ -14,7 +14,7 @@ public class Main : MonoBehaviour
         Debug.Log(String.Format("分辨率 : {0}x{1}", Screen.width, Screen.height));
         Debug.Log(String.Format("系统内存 : {0}", SystemInfo.systemMemorySize));
         Debug.Log(String.Format("显存 : {0}", SystemInfo.graphicsMemorySize));
-        Debug.Log(String.Format("帧率 : {0}", 25));
+        Debug.Log(String.Format("帧率 : {0}", Application.targetFrameRate));
 
         BuglyManager.initBugly();
         LoadFont.Init();
