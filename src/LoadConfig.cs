@@ -206,10 +206,10 @@ public static class LoadConfig
         config.Add("enter_urls", enterurls);
 
         //获取白名单信息
-        string whiterList = config.Get<string>("white_list_urls", string.Empty);
-        if (!string.IsNullOrEmpty(whiterList))
+        string whiteListUrl = config.Get<string>("white_list_urls", string.Empty);
+        if (!string.IsNullOrEmpty(whiteListUrl))
         {
-            WWWEx ex = new WWWEx(whiterList, 0, 10);
+            WWWEx ex = new WWWEx(whiteListUrl, 0, 10);
             yield return ex.Start();
             if (string.IsNullOrEmpty(ex.error) && ex.www != null)
             {
