@@ -241,13 +241,13 @@ public class StartUI : MonoBehaviour
     {
         // Maps the step's 0..1 progress into its slice of the overall bar, e.g. start 0.4, weight
         // 0.25, step 0.5 gives 0.4 + 0.125 = 0.525, shown as "52%".
-        float mProgress = mCurrMainProgress + mProgressWeight * sProgress;
+        float progress = mCurrMainProgress + mProgressWeight * sProgress;
         mTips.text = progressTips;
         // The cast truncates, so 0.999 shows "99%" and only a full 1.0 shows "100%".
-        mMainProgress.text = string.Format("{0}%", (int)(100 * mProgress));
+        mMainProgress.text = string.Format("{0}%", (int)(100 * progress));
         mSubProgress.text = string.Format("{0}%", (int)(100 * sProgress));
 
-        mainProgress.value = mProgress;
+        mainProgress.value = progress;
         subProgress.value = sProgress;
     }
     public void _SetSubProgress(object[] p)
